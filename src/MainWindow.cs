@@ -1480,6 +1480,13 @@ namespace BoberMate
                             return;
                         }
 
+                        if (ProgramSettingsClass.CurrentCommands.CodeCommandsDictionary.ContainsKey(TilePathText.Text))
+                        {
+                            foreach (var key in ProgramSettingsClass.CurrentCommands.CodeCommandsDictionary[TilePathText.Text].ActivationWords)
+                            {
+                                ProgramSettingsClass.AllKeysDictionary.Remove(key);
+                            }
+                        }
                         ProgramSettingsClass.CurrentCommands.CodeCommandsDictionary.Remove(TilePathText.Text);
                         ProgramSettingsClass.CurrentCommands.CodeCommandsDictionary.Add(TileCommandNameTextBox.Text, new CodeCommandInfo { ColorCode = "#6D6F78", ActivationWords = activationWordList, Answer = TileAnswerTextBox.Text });
                         foreach (var activationWord in activationWordList)

@@ -1,0 +1,6 @@
+namespace BoberMate
+{
+    public class CodeCommandInfo : CommandInfo
+    {
+    }
+}

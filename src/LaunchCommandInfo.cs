@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+namespace BoberMate
+{
+    public class LaunchCommandInfo : CommandInfo
+    {
+        public List<string> PathsToProgram = new List<string>();
+    }
+}
