@@ -1,6 +1,4 @@
 // Stand-in for the Vosk speech recogniser (its package is not served here): it recognises nothing.
-using System;
-
 namespace Vosk
 {
     /// <summary>
@@ -18,15 +16,12 @@ namespace Vosk
     }
 
     /// <summary>
-    /// A model folder; the stand-in only keeps its path.
+    /// A model folder; the stand-in loads nothing from it.
     /// </summary>
     public class Model
     {
-        public string Path;
-
         public Model(string path)
         {
-            Path = path;
         }
     }
 
