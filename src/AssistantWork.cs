@@ -99,6 +99,7 @@ namespace BoberMate
                 // catch.
                 SpeechSynthesizer russianSynth = new SpeechSynthesizer();
                 russianSynth.SelectVoice(mainWindow.ProgramSettingsClass.CurrentSettings.RussianVoice);
+                russianSynth.Dispose();
                 mainWindow.VoiceAssistantLogText.Text += $"Русский голос для озвучки инициализирован.\n\n";
             }
             catch
@@ -127,6 +128,7 @@ namespace BoberMate
 
                 SpeechSynthesizer englishSynth = new SpeechSynthesizer();
                 englishSynth.SelectVoice(mainWindow.ProgramSettingsClass.CurrentSettings.EnglishVoice);
+                englishSynth.Dispose();
                 mainWindow.VoiceAssistantLogText.Text += $"Английский голос для озвучки инициализирован.\n\n";
             }
             catch
@@ -192,10 +194,11 @@ namespace BoberMate
                     await Task.Run(() =>
                     {
                         model = new Model(mainWindow.ProgramSettingsClass.CurrentSettings.ModelPath);
-                        // The recognizer rate is set to twice the microphone sample rate, for
-                        // example 16000 Hz becomes 32000. Any change here must match the capture
-                        // format in the WaveFormat above.
-                        recognizer = new VoskRecognizer(model, mainWindow.ProgramSettingsClass.CurrentSettings.SelectedMicrophone.SampleRate * 2);
+                        // The recognizer reads the interleaved channels as one stream, so its rate
+                        // is the sample rate times the channel count: 16000 Hz mono stays 16000,
+                        // stereo becomes 32000. Any change here must match the capture format in
+                        // the WaveFormat above.
+                        recognizer = new VoskRecognizer(model, mainWindow.ProgramSettingsClass.CurrentSettings.SelectedMicrophone.SampleRate * mainWindow.ProgramSettingsClass.CurrentSettings.SelectedMicrophone.Channels);
                     });
                     mainWindow.VoiceAssistantLogText.Text += $"Процент соответствия - {mainWindow.ProgramSettingsClass.CurrentSettings.RequiredPercentageOfCompliance}%.\n";
                     mainWindow.VoiceAssistantLogText.Text += $"Модель инициализирована.\n\n";
@@ -234,7 +237,9 @@ namespace BoberMate
             // then the settings panel is opened with the faulty controls highlighted.
             if (objectsWithError.Count > 0)
             {
+                string errorMessage = mainWindow.VoiceAssistantMessageText.Text;
                 StopAssistant();
+                mainWindow.VoiceAssistantMessageText.Text = errorMessage;
                 OpeningSettingsDueToError(objectsWithError);
                 GC.Collect();
                 GC.WaitForPendingFinalizers();
@@ -264,6 +269,10 @@ namespace BoberMate
             {
                 mainWindow.VoiceAssistantMessageText.Text += $"Ошибка! Не удалось начать запись с микрофона.\n";
                 mainWindow.VoiceAssistantLogText.Text += $"Ошибка! Не удалось начать запись с микрофона.\n";
+                string errorMessage = mainWindow.VoiceAssistantMessageText.Text;
+                StopAssistant();
+                mainWindow.VoiceAssistantMessageText.Text = errorMessage;
+                return;
             }
             GC.Collect();
             GC.WaitForPendingFinalizers();
@@ -353,7 +362,7 @@ namespace BoberMate
 
                 if (!String.IsNullOrEmpty(currentResult))
                 {
-                    mainWindow.Dispatcher.InvokeAsync(() =>
+                    mainWindow.Dispatcher.Invoke(() =>
                     {
                         mainWindow.VoiceAssistantMessageText.Text = currentResult;
                     });
@@ -492,7 +501,10 @@ namespace BoberMate
                             // Text made only of Latin letters and spaces is spoken with the
                             // English voice. Any digit or punctuation sends it to the Russian
                             // voice.
-                            TextVoiceover(operationAnswer.AnswerForVoice, Regex.IsMatch(operationAnswer.AnswerForVoice, @"^[a-zA-Z\s]+$") ? "en" : "ru");
+                            if (operationAnswer.AnswerForVoice != null)
+                            {
+                                TextVoiceover(operationAnswer.AnswerForVoice, Regex.IsMatch(operationAnswer.AnswerForVoice, @"^[a-zA-Z\s]+$") ? "en" : "ru");
+                            }
                         });
                     }
                 }

@@ -69,6 +69,7 @@ namespace BoberMate
                 {
                     availableVoices.Add(voice.VoiceInfo.Name);
                 }
+                synthesizer.Dispose();
                 _mainWindow.ProgramSettingsClass.VoicesList = availableVoices;
 
                 _mainWindow.RussianVoiceButton.Content = "Выберите доступный голос";

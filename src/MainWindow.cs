@@ -867,8 +867,14 @@ namespace BoberMate
                 }
                 else
                 {
+                    // A new tile takes a name that no command on the page has, so saving or
+                    // deleting it never reaches an existing command.
                     TilePathText.Text = "Новая команда";
-                    TileCommandNameTextBox.Text = "Новая команда";
+                    for (int i = 2; _allCommandButtons.Values.Any(tile => tile.commandName == TilePathText.Text); i++)
+                    {
+                        TilePathText.Text = $"Новая команда {i}";
+                    }
+                    TileCommandNameTextBox.Text = TilePathText.Text;
                 }
 
                 // The path fields are hidden for every type here, and only the Launch case below
@@ -1064,9 +1070,9 @@ namespace BoberMate
                 switch (_currentCommandType)
                 {
                     case ConstClass.CommandType.Coin:
-                        // TilePathText still holds the name the tile was opened with ("Новая
-                        // команда" for a new one). A rename is refused only if the new name
-                        // already belongs to a different command of this type.
+                        // TilePathText still holds the name the tile was opened with (a free
+                        // "Новая команда" name for a new one). A rename is refused only if the
+                        // new name already belongs to a different command of this type.
                         if (TilePathText.Text != TileCommandNameTextBox.Text && ProgramSettingsClass.CurrentCommands.CoinCommandsDictionary.ContainsKey(TileCommandNameTextBox.Text))
                         {
                             ShakeElement(TileCommandNameTextBox);
@@ -1902,6 +1908,7 @@ namespace BoberMate
         {
             CoordPopup.IsOpen = false;
             _updateTimer.Stop();
+            _isTracking = false;
         }
         #endregion
 
